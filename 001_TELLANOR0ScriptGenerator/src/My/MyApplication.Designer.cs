@@ -1,0 +1,11 @@
+namespace TELLANOR._0_Script_Generator.My {
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Never)]
+    internal class MyApplication : global::Microsoft.VisualBasic.ApplicationServices.ConsoleApplicationBase {
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public MyApplication() : 
+                base(global::Microsoft.VisualBasic.ApplicationServices.AuthenticationMode.Windows) {
+        }
+    }
+}
