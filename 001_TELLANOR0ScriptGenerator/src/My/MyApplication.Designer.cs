@@ -5,7 +5,7 @@ namespace TELLANOR._0_Script_Generator.My {
         
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public MyApplication() : 
-                base(global::Microsoft.VisualBasic.ApplicationServices.AuthenticationMode.Windows) {
+                base() {
         }
     }
 }
