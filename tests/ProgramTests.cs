@@ -1,0 +1,57 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+// Each test runs a built program with mono, as the README's start commands do, in a fresh folder
+// that is also its HOME (so Mono's registry starts empty).
+public class ProgramTests
+{
+    static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+    static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+    const string Script = "End User Registration Script/userRegistration.bat";
+
+    static (int Code, string Output) Run(string project, string dir)
+    {
+        var start = new ProcessStartInfo("mono", $"\"{Root}/{project}/bin/{Config}/net48/{project.Substring(4)}.exe\"")
+            { WorkingDirectory = dir, RedirectStandardOutput = true };
+        start.Environment["HOME"] = dir;
+        start.Environment["MONO_IOMAP"] = "all";
+        start.Environment["PATH"] = $"{Root}/stubs:{Environment.GetEnvironmentVariable("PATH")}";
+        using var process = Process.Start(start);
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return (process.ExitCode, output);
+    }
+
+    [Fact]
+    public void ScriptGeneratorWritesTheDealerValueIntoTheScriptAndOpensItsFolder()
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        string key = Directory.CreateDirectory(Path.Combine(dir, ".mono/registry/CurrentUser/software/belrenia inc/jalleno")).FullName;
+        File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"STIRDRK\" type=\"string\">D-1234</value></values>");
+
+        var (code, output) = Run("001_TELLANOR0ScriptGenerator", dir);
+
+        Assert.Equal(0, code);
+        Assert.Equal(new[] { "REGEDIT4", " ", "; @ECHO OFF", "; CLS", "; REGEDIT.EXE /S \"%~f0\"", "; EXIT", " ",
+            "[HKEY_CURRENT_USER\\Software\\BelreNia Inc\\JALLENO]", "\"STIRDRK\"=\"D-1234\"", "" },
+            File.ReadAllLines(Path.Combine(dir, Script)));
+        Assert.Contains("userRegistration.bat", output);
+    }
+
+    [Fact]
+    public void ScriptGeneratorCreatesTheKeyWithoutAValueAndKeepsAnExistingFolder()
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(dir, "End User Registration Script"));
+        File.WriteAllText(Path.Combine(dir, "End User Registration Script/other.txt"), "kept");
+
+        var (code, _) = Run("001_TELLANOR0ScriptGenerator", dir);
+
+        Assert.Equal(0, code);
+        Assert.True(Directory.Exists(Path.Combine(dir, ".mono/registry/CurrentUser/software/belrenia inc/jalleno")));
+        Assert.Contains("\"STIRDRK\"=\"\"", File.ReadAllLines(Path.Combine(dir, Script)));
+        Assert.Equal("kept", File.ReadAllText(Path.Combine(dir, "End User Registration Script/other.txt")));
+    }
+}
