@@ -10,6 +10,8 @@ public class ProgramTests
     static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
     static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
     const string Script = "End User Registration Script/userRegistration.bat";
+    const string Tlb = "C:\\STPT 3.0\\TELLANOR_Redist.tlb";
+    const string Unregister = "/unregister C:\\STPT 3.0\\TELLANOR_Redist.dll";
 
     static (int Code, string Output) Run(string project, string dir)
     {
@@ -53,5 +55,27 @@ public class ProgramTests
         Assert.True(Directory.Exists(Path.Combine(dir, ".mono/registry/CurrentUser/software/belrenia inc/jalleno")));
         Assert.Contains("\"STIRDRK\"=\"\"", File.ReadAllLines(Path.Combine(dir, Script)));
         Assert.Equal("kept", File.ReadAllText(Path.Combine(dir, "End User Registration Script/other.txt")));
+    }
+
+    [Fact]
+    public void RemoveComUnregistersTheDllAndDeletesTheTypeLibrary()
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(dir, Tlb), "");
+
+        var (code, output) = Run("002_RemoveCom", dir);
+
+        Assert.Equal(0, code);
+        Assert.False(File.Exists(Path.Combine(dir, Tlb)));
+        Assert.Contains(Unregister, output);
+    }
+
+    [Fact]
+    public void RemoveComUnregistersWhenThereIsNoTypeLibrary()
+    {
+        var (code, output) = Run("002_RemoveCom", Directory.CreateTempSubdirectory().FullName);
+
+        Assert.Equal(0, code);
+        Assert.Contains(Unregister, output);
     }
 }

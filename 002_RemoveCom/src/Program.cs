@@ -12,9 +12,8 @@ namespace RemoveCom
             manager.StartInfo.FileName = "C:\\Windows\\Microsoft.Net\\Framework\\v2.0.50727\\regasm.exe";
             manager.StartInfo.Arguments = "/unregister \"C:\\STPT 3.0\\TELLANOR_Redist.dll\"";
 
-            // Start returns without waiting for regasm to exit, so the type library check below
-            // runs while unregistration may still be in progress.
             manager.Start();
+            manager.WaitForExit();
             if (File.Exists("C:\\STPT 3.0\\TELLANOR_Redist.tlb"))
             {
                 File.Delete("C:\\STPT 3.0\\TELLANOR_Redist.tlb");
