@@ -9,6 +9,7 @@ public class ProgramTests
 {
     static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
     static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+    const string Key = ".mono/registry/CurrentUser/software/belrenia inc/jalleno";
     const string Script = "End User Registration Script/userRegistration.bat";
     const string Tlb = "C:\\STPT 3.0\\TELLANOR_Redist.tlb";
     const string Unregister = "/unregister C:\\STPT 3.0\\TELLANOR_Redist.dll";
@@ -30,7 +31,7 @@ public class ProgramTests
     public void ScriptGeneratorWritesTheDealerValueIntoTheScriptAndOpensItsFolder()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
-        string key = Directory.CreateDirectory(Path.Combine(dir, ".mono/registry/CurrentUser/software/belrenia inc/jalleno")).FullName;
+        string key = Directory.CreateDirectory(Path.Combine(dir, Key)).FullName;
         File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"STIRDRK\" type=\"string\">D-1234</value></values>");
 
         var (code, output) = Run("001_TELLANOR0ScriptGenerator", dir);
@@ -46,15 +47,15 @@ public class ProgramTests
     public void ScriptGeneratorCreatesTheKeyWithoutAValueAndKeepsAnExistingFolder()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
-        Directory.CreateDirectory(Path.Combine(dir, "End User Registration Script"));
-        File.WriteAllText(Path.Combine(dir, "End User Registration Script/other.txt"), "kept");
+        string other = Path.Combine(Directory.CreateDirectory(Path.Combine(dir, "End User Registration Script")).FullName, "other.txt");
+        File.WriteAllText(other, "kept");
 
         var (code, _) = Run("001_TELLANOR0ScriptGenerator", dir);
 
         Assert.Equal(0, code);
-        Assert.True(Directory.Exists(Path.Combine(dir, ".mono/registry/CurrentUser/software/belrenia inc/jalleno")));
+        Assert.True(Directory.Exists(Path.Combine(dir, Key)));
         Assert.Contains("\"STIRDRK\"=\"\"", File.ReadAllLines(Path.Combine(dir, Script)));
-        Assert.Equal("kept", File.ReadAllText(Path.Combine(dir, "End User Registration Script/other.txt")));
+        Assert.Equal("kept", File.ReadAllText(other));
     }
 
     [Fact]
