@@ -12,6 +12,7 @@ public class ProgramTests
     const string Key = ".mono/registry/CurrentUser/software/belrenia inc/jalleno";
     const string Script = "End User Registration Script/userRegistration.bat";
     const string Tlb = "C:\\STPT 3.0\\TELLANOR_Redist.tlb";
+    const string Dll = "C:\\STPT 3.0\\TELLANOR_Redist.dll";
     const string Unregister = "/unregister C:\\STPT 3.0\\TELLANOR_Redist.dll";
 
     static (int Code, string Output) Run(string project, string dir)
@@ -59,11 +60,16 @@ public class ProgramTests
     }
 
     [Fact]
-    public void RemoveComUnregistersTheDllAndDeletesTheTypeLibrary()
+    public void RemoveComDeletesTheTypeLibraryOnlyOnceTheDllIsUnregistered()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
         File.WriteAllText(Path.Combine(dir, Tlb), "");
 
+        var (failed, _) = Run("002_RemoveCom", dir);
+        Assert.NotEqual(0, failed);
+        Assert.True(File.Exists(Path.Combine(dir, Tlb)));
+
+        File.WriteAllText(Path.Combine(dir, Dll), "");
         var (code, output) = Run("002_RemoveCom", dir);
 
         Assert.Equal(0, code);
@@ -74,7 +80,10 @@ public class ProgramTests
     [Fact]
     public void RemoveComUnregistersWhenThereIsNoTypeLibrary()
     {
-        var (code, output) = Run("002_RemoveCom", Directory.CreateTempSubdirectory().FullName);
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        File.WriteAllText(Path.Combine(dir, Dll), "");
+
+        var (code, output) = Run("002_RemoveCom", dir);
 
         Assert.Equal(0, code);
         Assert.Contains(Unregister, output);

@@ -14,7 +14,8 @@ namespace RemoveCom
 
             manager.Start();
             manager.WaitForExit();
-            if (File.Exists("C:\\STPT 3.0\\TELLANOR_Redist.tlb"))
+            System.Environment.ExitCode = manager.ExitCode;
+            if (manager.ExitCode == 0 && File.Exists("C:\\STPT 3.0\\TELLANOR_Redist.tlb"))
             {
                 File.Delete("C:\\STPT 3.0\\TELLANOR_Redist.tlb");
             }
