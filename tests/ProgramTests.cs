@@ -13,7 +13,7 @@ public class ProgramTests
     const string Script = "End User Registration Script/userRegistration.bat";
     const string Tlb = "C:\\STPT 3.0\\TELLANOR_Redist.tlb";
     const string Dll = "C:\\STPT 3.0\\TELLANOR_Redist.dll";
-    const string Unregister = "/unregister C:\\STPT 3.0\\TELLANOR_Redist.dll";
+    const string Unregister = "/unregister " + Dll;
 
     static (int Code, string Output) Run(string project, string dir)
     {
